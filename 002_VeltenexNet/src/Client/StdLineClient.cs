@@ -1,0 +1,141 @@
+using System;
+using System.Net.Sockets;
+using System.Collections.Generic;
+
+namespace Veltenex.Net.Client
+{
+	public class StdLineClientEventData : System.EventArgs
+	{
+		public string Data;
+
+		public StdLineClientEventData(string Data)
+		{
+			this.Data = Data;
+		}
+	}
+
+	public class StdLineClient
+	{
+		public event EventHandler Connected;
+		public event EventHandler<StdLineClientEventData> Disconnected;
+		public event EventHandler<StdLineClientEventData> Data;
+		private System.Threading.Thread ThdReader = null;
+		private System.Threading.Thread ThdWriter = null;
+		private Queue<string> Commands = new Queue<string>();
+		private string Host = null;
+		private Int32 Port = 0;
+		public StdLineClient( string Host, Int32 Port )
+		{
+			this.Host = Host;
+			this.Port = Port;
+			
+		}
+		
+		/// <summary>
+		/// The reader connects and then starts the writer, so a failed connect starts no writer.
+		/// </summary>
+		public void Connect()
+		{		
+			ThdReader = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(Reader));
+			ThdReader.Name = "StdLineClient::Reader(" + Host + ", " + Port.ToString() + ")";
+			ThdReader.Start();
+		}
+		/// <summary>
+		/// Lines sent before connecting wait in the queue; Pulse wakes a writer blocked in Wait.
+		/// </summary>
+		public void Send( string data )
+		{
+			lock( Commands )
+			{
+				Commands.Enqueue(data);
+				System.Threading.Monitor.Pulse(Commands);
+			}
+		}
+		private void Reader(Object obj)
+		{
+			TcpClient Cli = null;
+			 
+			
+			
+			try
+			{
+				Cli = new TcpClient(Host, Port);
+				System.IO.TextReader ReadFrom = new System.IO.StreamReader( Cli.GetStream() );
+				ThdWriter = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(Writer));
+				ThdWriter.Name = "StdLineClient::Writer(" + Host + ", " + Port.ToString() + ")";
+				ThdWriter.Start(Cli);
+				
+				// All events fire on the reader thread, so a slow handler delays reading.
+				if(Connected!=null)
+				{
+					Connected(this, new System.EventArgs() );
+				}
+				while(true)
+				{
+					String Str = ReadFrom.ReadLine();
+
+					if( ( Data!=null ) && ( Str != null ) )
+					{
+						Data( this, new StdLineClientEventData(Str) );
+					}
+					
+				}
+			}
+			catch( System.Exception e)
+			{
+				// Any failure, including the connect itself, ends reading and reports the
+				// exception message.
+				if(Disconnected!=null)
+				{
+					Disconnected( this, new StdLineClientEventData(e.Message) );
+				}
+				
+			}
+			finally
+			{
+				//Aborting a Thread may fail; it's ok !
+				if(ThdWriter!=null)
+				{
+					// Abort lands in the writer's catch, and its finally closes the TcpClient.
+					ThdWriter.Abort();
+					ThdWriter = null;
+				}
+			}
+		}
+		private void Writer(Object obj)
+		{
+			TcpClient Cli = (TcpClient)obj;
+
+			try
+			{
+				System.IO.TextWriter WriteTo = new System.IO.StreamWriter( Cli.GetStream() );
+				WriteTo.NewLine = "\r\n";
+				while(true)
+				{
+					String data = null;
+					lock( Commands )
+					{
+						// After Wait, data stays null and the next pass dequeues.
+						if( Commands.Count > 0 )
+							data = Commands.Dequeue();
+						else
+							System.Threading.Monitor.Wait(Commands);
+					}
+					if( data != null )
+					{
+						System.Console.WriteLine( "Sending: " + data );
+						WriteTo.WriteLine( data );
+						WriteTo.Flush();
+					}
+				}
+			}
+			catch( Exception )
+			{
+			}
+			finally
+			{
+				Cli.Close();
+			}
+		}
+	}
+}
