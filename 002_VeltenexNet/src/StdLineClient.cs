@@ -63,6 +63,8 @@ namespace Veltenex.Net
 				while(true)
 				{
 					String Str = ReadFrom.ReadLine();
+					// A closed connection ends reading like any other failure.
+					if( Str == null ) throw new System.IO.EndOfStreamException();
 
 					if( ( Data!=null ) && ( Str != null ) )
 					{

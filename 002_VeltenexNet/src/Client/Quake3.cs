@@ -34,7 +34,7 @@ namespace Veltenex.Net.Client
                     // in range.
                     for (int i = 19; i < response.Length - 5; i += 7)
                     {
-                        Int64 ip = (((Int64)response[i]) << 24) | (((Int64)response[i + 1]) << 16) | (((Int64)response[i + 2]) << 8) | response[i + 3];
+                        Int64 ip = (((Int64)response[i + 3]) << 24) | (((Int64)response[i + 2]) << 16) | (((Int64)response[i + 1]) << 8) | response[i];
                         IPAddress Host = new IPAddress(ip);
                         // The port is big-endian, e.g. 0x6D 0x38 gives 27960.
                         int Prt = (int)(response[i + 4] << 8) | (int)response[i + 5];

@@ -73,6 +73,8 @@ namespace Veltenex.Net.Client
 				while(true)
 				{
 					String Str = ReadFrom.ReadLine();
+					// A closed connection ends reading like any other failure.
+					if( Str == null ) throw new System.IO.EndOfStreamException();
 
 					if( ( Data!=null ) && ( Str != null ) )
 					{

@@ -20,7 +20,7 @@ namespace Veltenex.Net.Server
         public Syslog(int port)
         {
             Sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            Sock.Bind(new IPEndPoint(IPAddress.Parse("0.0.0.0"),514));
+            Sock.Bind(new IPEndPoint(IPAddress.Parse("0.0.0.0"),port));
         }
         /// <summary>
         /// Closing the socket makes a blocked ReceiveFrom throw, which ends Run through the
@@ -56,7 +56,7 @@ namespace Veltenex.Net.Server
                     // Priority is facility*8 + severity, e.g. <34> gives facility 4 and severity
                     // 2.
                     msg.Facility = (SyslogFacility)(valFacSev / 8);
-                    msg.Severity = (SyslogSeverity)(valFacSev % 8);
+                    msg.Severity = (LogLevel)(valFacSev % 8);
 
                     start = sysLog.IndexOf(':');
                     if (start < 0) continue;
@@ -82,7 +82,7 @@ namespace Veltenex.Net.Server
 	{
 		public EndPoint Remote = null;
 		public SyslogFacility Facility = SyslogFacility.Kernel;
-		public SyslogSeverity Severity = SyslogSeverity.Emergency;
+		public LogLevel Severity = LogLevel.Emergency;
 		/// <summary>
 		/// Set when the object is built, which in Run is before the datagram arrives.
 		/// </summary>
