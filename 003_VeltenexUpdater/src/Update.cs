@@ -66,6 +66,7 @@ namespace Veltenex.Updater
                             // fetched.
                             doc.XmlResolver = null;
                             doc.Load(Response.GetResponseStream());
+                            Response.Close();
 
                             XmlNodeList Updates = doc.GetElementsByTagName("Updates");
                             // Returning here skips the LastCheck update, so the next gated call

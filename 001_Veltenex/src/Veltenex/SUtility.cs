@@ -12,7 +12,7 @@ namespace Veltenex
             bf.FilterLevel =System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
             bf.Serialize(Stream, obj);
 
-            return Stream.GetBuffer();
+            return Stream.ToArray();
         }
 
      public static void Serialze(object obj, System.IO.FileStream Stream)

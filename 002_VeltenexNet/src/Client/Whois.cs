@@ -19,6 +19,7 @@ namespace Veltenex.Net.Client
 			wr.Flush();
 
 			ret = rd.ReadToEnd();
+			WhoisClient.Close();
 			return ret;
 		}
 		/// <summary>

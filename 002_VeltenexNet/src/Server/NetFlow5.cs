@@ -61,15 +61,19 @@ namespace Veltenex.Net.Server
         }
         public bool IsAvilable()
         {
-            if (queue.Count < 1) return false;
-            else return true;
+            lock (queue)
+            {
+                if (queue.Count < 1) return false;
+                else return true;
+            }
         }
         /// <summary>
         /// Queue.Dequeue throws on an empty queue, so check IsAvilable first.
         /// </summary>
         public NetFlow5Rec GetNext()
         {
-            NetFlow5Rec rec = queue.Dequeue();
+            NetFlow5Rec rec;
+            lock (queue) rec = queue.Dequeue();
             return rec;
         }
         /// <summary>
@@ -239,12 +243,16 @@ namespace Veltenex.Net.Server
                     string temp = EP.ToString();
                     temp = temp.Split(':')[0];
                     flow.router = IPAddress.Parse(temp);
-                    //If the queue is super double full, drop any more packets on the items
-                    if (queue.Count >= MaxQueue)
-                    continue;
-                    // Once MaxQueue records are waiting, new records are dropped while older ones
-                    // stay; the default cap is 5000.
-                    queue.Enqueue(flow);
+                    // The worker and the polling caller share the queue, so both take its lock.
+                    lock (queue)
+                    {
+                        //If the queue is super double full, drop any more packets on the items
+                        if (queue.Count >= MaxQueue)
+                        continue;
+                        // Once MaxQueue records are waiting, new records are dropped while older ones
+                        // stay; the default cap is 5000.
+                        queue.Enqueue(flow);
+                    }
                 }
             }
         }

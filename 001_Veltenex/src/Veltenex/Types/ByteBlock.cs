@@ -20,7 +20,10 @@ namespace Veltenex.Types
         public ByteBlock(Stream fs, int size)
         {
             data = new byte[size];
-            fs.Read(data,0,size);
+            // A stream may hand back fewer bytes than asked; read on until the block is full or
+            // the stream ends.
+            int got = 0, n;
+            while (got < size && (n = fs.Read(data, got, size - got)) > 0) got += n;
         }
 
 
