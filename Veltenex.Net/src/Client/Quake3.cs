@@ -24,9 +24,8 @@ namespace Veltenex.Net.Client
             Cli.SendCommand("getservers 68 'empty'");
             try
             {
-                ASCIIEncoding Ecd = new ASCIIEncoding();
                 byte[] response = Cli.WaitResponse(5000);
-                string responsestr = Ecd.GetString(response);
+                string responsestr = Encoding.ASCII.GetString(response);
                 if (responsestr.StartsWith("getserversResponse\\"))
                 {
                     // Entries start after the 19-character "getserversResponse\" prefix and take 7
@@ -37,7 +36,7 @@ namespace Veltenex.Net.Client
                         Int64 ip = (((Int64)response[i + 3]) << 24) | (((Int64)response[i + 2]) << 16) | (((Int64)response[i + 1]) << 8) | response[i];
                         IPAddress Host = new IPAddress(ip);
                         // The port is big-endian, e.g. 0x6D 0x38 gives 27960.
-                        int Prt = (int)(response[i + 4] << 8) | (int)response[i + 5];
+                        int Prt = response[i + 4] << 8 | response[i + 5];
                         Ret.Add(new Quake3Details(Host, Prt));
                     }
                 }

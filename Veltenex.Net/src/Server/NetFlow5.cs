@@ -72,9 +72,7 @@ namespace Veltenex.Net.Server
         /// </summary>
         public NetFlow5Rec GetNext()
         {
-            NetFlow5Rec rec;
-            lock (queue) rec = queue.Dequeue();
-            return rec;
+            lock (queue) return queue.Dequeue();
         }
         /// <summary>
         /// Lowering the cap below the current count removes nothing; it only turns away new
@@ -237,12 +235,9 @@ namespace Veltenex.Net.Server
                     // The masks are single bytes widened to uint.
                     flow.mask_source = data[header_size + (rec_size * i) + (44)];
                     flow.mask_dest = data[header_size + (rec_size * i) + (45)];
-                    flow.router = new IPAddress(0L);
                     // EP now holds the sender. Its "a.b.c.d:port" text is cut at the colon to get
                     // the exporter's IPv4 address.
-                    string temp = EP.ToString();
-                    temp = temp.Split(':')[0];
-                    flow.router = IPAddress.Parse(temp);
+                    flow.router = IPAddress.Parse(EP.ToString().Split(':')[0]);
                     // The worker and the polling caller share the queue, so both take its lock.
                     lock (queue)
                     {

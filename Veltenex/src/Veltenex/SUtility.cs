@@ -27,17 +27,14 @@ namespace Veltenex
             MemoryStream Stream = new MemoryStream(buf);
             BinaryFormatter bf = new BinaryFormatter();
             bf.FilterLevel =System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
-            object obj = bf.Deserialize(Stream);
-
-            return obj;
+            return bf.Deserialize(Stream);
         }
 
         public static object DeSerialize(System.IO.FileStream Stream)
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.FilterLevel =System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
-            object obj = bf.Deserialize(Stream);
-            return obj;
+            return bf.Deserialize(Stream);
         }
 
         public static string HumanReadableSize(ulong Size)

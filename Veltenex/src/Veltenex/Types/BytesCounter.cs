@@ -87,7 +87,7 @@ namespace Veltenex.Types {
 		/// <returns>A new BytesCounter instance containing the total number of bytes.</returns>
 		public static BytesCounter operator +(BytesCounter x, uint y) {
 			BytesCounter Temp = new BytesCounter();
-			Temp.total = x.total + Convert.ToUInt64(y);
+			Temp.total = x.total + y;
 			return(Temp);
 		}
 		
@@ -113,7 +113,7 @@ namespace Veltenex.Types {
 		/// <returns>A new BytesCounter instance containing the total number of bytes.</returns>
 		public static BytesCounter operator +(BytesCounter x, ulong y) {
 			BytesCounter Temp = new BytesCounter();
-			Temp.total = x.total + Convert.ToUInt64(y);
+			Temp.total = x.total + y;
 			return(Temp);
 		}
 		

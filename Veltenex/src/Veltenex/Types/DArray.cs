@@ -19,7 +19,7 @@ namespace Veltenex.Types
             }
             set
             {
-                darr[offset] = (object)value;
+                darr[offset] = value;
             }
         }
     }
