@@ -52,7 +52,7 @@ namespace Veltenex.Net.Client
                 {
                     // A timeout returns the list built so far, which is empty if no response
                     // arrived.
-                    case 10060: // timed out; let it go
+                    case (int)SocketError.TimedOut: // let it go
                         break;
                     default:
                         throw e;

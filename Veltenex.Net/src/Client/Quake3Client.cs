@@ -27,12 +27,12 @@ namespace Veltenex.Net.Client
 		}
 		/// <summary>
 		/// Returns the next datagram without its four 0xFF bytes. Throws a SocketException with
-		/// ErrorCode 10060 (timed out) when nothing arrives in time.
+		/// SocketError.TimedOut when nothing arrives in time.
 		/// </summary>
 		public byte[] WaitResponse( int milliseconds )
 		{
 			if( !Cli.Client.Poll(milliseconds * 1000, SelectMode.SelectRead) )
-				throw new SocketException(10060);
+				throw new SocketException((int)SocketError.TimedOut);
 			IPEndPoint From = null;
 			byte[] data = Cli.Receive(ref From);
 			byte[] ret = new byte[data.Length - 4];

@@ -20,7 +20,7 @@ namespace Veltenex.Net.Server
         public Syslog(int port)
         {
             Sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            Sock.Bind(new IPEndPoint(IPAddress.Parse("0.0.0.0"),port));
+            Sock.Bind(new IPEndPoint(IPAddress.Any,port));
         }
         /// <summary>
         /// Closing the socket makes a blocked ReceiveFrom throw, which ends Run through the
@@ -38,7 +38,7 @@ namespace Veltenex.Net.Server
                 {
                     SyslogMessage msg = new SyslogMessage();
                     //  we will receive from all IP addresses on this port
-                    EndPoint ep = new IPEndPoint(IPAddress.Parse("0.0.0.0"), 0);
+                    EndPoint ep = new IPEndPoint(IPAddress.Any, 0);
                     // get from the port
                     byte[] buf = new byte[65535];
                     int bytelen = Sock.ReceiveFrom(buf, ref ep);
