@@ -76,7 +76,7 @@ namespace Veltenex.Net.Client
 					// A closed connection ends reading like any other failure.
 					if( Str == null ) throw new System.IO.EndOfStreamException();
 
-					if( ( Data!=null ) && ( Str != null ) )
+					if( Data!=null )
 					{
 						Data( this, new StdLineClientEventData(Str) );
 					}
